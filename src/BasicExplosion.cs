@@ -34,6 +34,11 @@ public class BasicExplosion : MonoBehaviour {
 
     void SpawnFlamingDebris()
     {
-
+        // Flung outward like the smoke: offset within half the x scale, velocity proportional to it.
+        for (int i = 0; i < debrisCount; i++) {
+            var randomLoc = (Vector3)UnityEngine.Random.insideUnitCircle * transform.localScale.x * .5f;
+            var debris = (GameObject)Instantiate(flamingDebrisPrefab, transform.position + randomLoc, Quaternion.identity);
+            debris.GetComponent<Rigidbody2D>().velocity = randomLoc * smokeBurstSpeed;
+        }
     }
 }

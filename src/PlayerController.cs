@@ -251,7 +251,7 @@ public class PlayerController : MonoBehaviour {
     {
         // The box lies 0.35 below the feet and is 0.4 tall, so a hit means something within about
         // 0.55 under the collider.
-        RaycastHit2D hit = Physics2D.BoxCast(transform.position + new Vector3(0,-_halfsize - 0.35f,0), new Vector2(_halfsize * 2, 0.4f), 0, Vector2.down);
+        RaycastHit2D hit = Physics2D.BoxCast(transform.position + new Vector3(0,-_halfsize - 0.35f,0), new Vector2(_halfsize * 2, 0.4f), 0, Vector2.down, 0);
 
         if (hit.collider != null)
         {

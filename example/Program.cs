@@ -1,0 +1,15 @@
+using System;
+
+/// <summary>The start: builds the level and plays it from the input lines on standard input.</summary>
+public static class Program
+{
+	public static void Main()
+	{
+		Level level = Level.Build();
+		for (string line; (line = Console.ReadLine()) != null;)
+		{
+			if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#")) { continue; }
+			if (level.Play(line)) { Console.Write(level.Screen()); }
+		}
+	}
+}
