@@ -118,7 +118,7 @@ public class Level
 		foreach (string item in items.Skip(1))
 		{
 			KeyCode key;
-			string[] parts = item.Split('.', '=');
+			string[] parts = item.Split(new[] { '.', '=' }, 3);
 			int pad = parts.Length > 1 && parts[0].StartsWith("pad") && int.TryParse(parts[0].Substring(3), out pad) && pad >= 1 && pad <= 4 ? pad : 0;
 			object control = pad == 0 ? null : typeof(InputDevice).GetProperty(parts[1])?.GetValue(Pads[pad - 1]);
 			string[] xy = parts.Length == 3 ? parts[2].Split(',') : new string[0];
@@ -288,8 +288,8 @@ public class Level
 		Goomba goomba = Enemy<Goomba>("Goomba", Vector3.zero, 8);
 		goomba.ShotFX = PuffPrefab("GoombaShotFX", 0.2f, 0.3f, false);
 		goomba.ShootSound = new AudioClip();
-		goomba.ShootRange = 1.5f;
-		goomba.stopShootRange = 2;
+		goomba.ShootRange = 3;
+		goomba.stopShootRange = 3.5f;
 		goomba.ShotTiming = 1;
 		goomba.DamageAmount = 10;
 

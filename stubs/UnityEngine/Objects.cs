@@ -86,10 +86,17 @@ namespace UnityEngine
     {
         internal bool awake, started;
         public GameObject gameObject { get; internal set; }
-        public Transform transform { get { return gameObject.transform; } }
+        public Transform transform { get { return Alive(this).gameObject.transform; } }
         public string tag { get { return gameObject.tag; } set { gameObject.tag = value; } }
 
         public T GetComponent<T>() where T : class { return gameObject.GetComponent<T>(); }
+
+        /// <summary>Using a destroyed object throws, as in the engine.</summary>
+        internal static T Alive<T>(T obj) where T : Object
+        {
+            if (obj.destroyed) { throw new MissingReferenceException("The object of type " + obj.GetType().Name + " has been destroyed but you are still trying to access it."); }
+            return obj;
+        }
         public T GetComponentInChildren<T>() where T : class { return GetComponentsInChildren<T>().FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>() where T : class
         {
@@ -145,7 +152,7 @@ namespace UnityEngine
 
         public Vector3 position
         {
-            get { return parent == null ? localPos : parent.position + parent.rotation * Vector3.Scale(parent.lossyScale, localPos); }
+            get { return Alive(this).parent == null ? localPos : parent.position + parent.rotation * Vector3.Scale(parent.lossyScale, localPos); }
             set { localPos = parent == null ? value : Divide(Quaternion.Inverse(parent.rotation) * (value - parent.position), parent.lossyScale); }
         }
 
@@ -174,5 +181,10 @@ namespace UnityEngine
         {
             return new Vector3(s.x == 0 ? 0 : v.x / s.x, s.y == 0 ? 0 : v.y / s.y, s.z == 0 ? 0 : v.z / s.z);
         }
+    }
+
+    public class MissingReferenceException : Exception
+    {
+        public MissingReferenceException(string message) : base(message) { }
     }
 }

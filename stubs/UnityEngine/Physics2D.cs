@@ -124,9 +124,16 @@ namespace UnityEngine
             foreach (SpringJoint2D joint in Engine.components.OfType<SpringJoint2D>().Where(Engine.IsActive).ToArray()) { joint.Hold(); }
             Collider2D[] colliders = Colliders();
             Dictionary<Collider2D, Rigidbody2D> bodies = colliders.ToDictionary(c => c, c => c.attachedRigidbody);
-            foreach (Collider2D a in colliders.Where(c => !c.isTrigger && bodies[c] != null && !bodies[c].isKinematic))
+            Collider2D[] solid = colliders.Where(c => !c.isTrigger).ToArray();
+            for (int pass = 0; pass < 4; pass++)
             {
-                foreach (Collider2D b in colliders.Where(c => !c.isTrigger && bodies[c] != bodies[a])) { PushOut(a, b, bodies[a]); }
+                for (int i = 0; i < solid.Length; i++)
+                {
+                    for (int j = i + 1; j < solid.Length; j++)
+                    {
+                        if (bodies[solid[i]] != bodies[solid[j]]) { PushOut(solid[i], bodies[solid[i]], solid[j], bodies[solid[j]]); }
+                    }
+                }
             }
             HashSet<Tuple<Collider2D, Collider2D>> now = new HashSet<Tuple<Collider2D, Collider2D>>();
             for (int i = 0; i < colliders.Length; i++)
@@ -174,24 +181,37 @@ namespace UnityEngine
             return a.min.x < b.max.x + margin && a.max.x > b.min.x - margin && a.min.y < b.max.y + margin && a.max.y > b.min.y - margin;
         }
 
-        /// <summary>Pushes the body out along the shallower axis; it loses its velocity into the other.</summary>
-        static void PushOut(Collider2D a, Collider2D b, Rigidbody2D body)
+        static bool Dynamic(Rigidbody2D body) { return body != null && !body.isKinematic; }
+
+        /// <summary>
+        /// Pushes two overlapping solids apart along the shallower axis, each dynamic body by the
+        /// other's share of their mass (all of it against a static or kinematic one). Bodies that
+        /// move into each other along that axis go on together, keeping their momentum; against a
+        /// static or kinematic one a dynamic body loses its velocity into it.
+        /// </summary>
+        static void PushOut(Collider2D a, Rigidbody2D bodyA, Collider2D b, Rigidbody2D bodyB)
         {
+            if (!Dynamic(bodyA) && !Dynamic(bodyB)) { return; }
             Bounds p = a.bounds, q = b.bounds;
             float dx = Mathf.Min(p.max.x - q.min.x, q.max.x - p.min.x), dy = Mathf.Min(p.max.y - q.min.y, q.max.y - p.min.y);
             if (dx <= 0 || dy <= 0) { return; }
-            if (dx < dy)
-            {
-                float side = p.center.x < q.center.x ? -1 : 1;
-                body.transform.position += new Vector3(side * dx, 0, 0);
-                if (body.velocity.x * side < 0) { body.velocity.x = 0; }
-            }
-            else
-            {
-                float side = p.center.y < q.center.y ? -1 : 1;
-                body.transform.position += new Vector3(0, side * dy, 0);
-                if (body.velocity.y * side < 0) { body.velocity.y = 0; }
-            }
+            int axis = dx < dy ? 0 : 1;
+            float side = (axis == 0 ? p.center.x < q.center.x : p.center.y < q.center.y) ? -1 : 1;
+            float shareA = !Dynamic(bodyB) ? 1 : !Dynamic(bodyA) ? 0 : bodyB.mass / (bodyA.mass + bodyB.mass);
+            Vector3 away = axis == 0 ? new Vector3(side * dx, 0) : new Vector3(0, side * dy);
+            float va = Along(bodyA, axis), vb = Along(bodyB, axis);
+            float together = shareA == 1 ? vb : shareA == 0 ? va : (bodyA.mass * va + bodyB.mass * vb) / (bodyA.mass + bodyB.mass);
+            if (shareA > 0) { Separate(bodyA, away * shareA, axis, (va - vb) * side < 0, together); }
+            if (shareA < 1) { Separate(bodyB, away * (shareA - 1), axis, (va - vb) * side < 0, together); }
+        }
+
+        static float Along(Rigidbody2D body, int axis) { return body == null ? 0 : axis == 0 ? body.velocity.x : body.velocity.y; }
+
+        static void Separate(Rigidbody2D body, Vector3 move, int axis, bool closing, float together)
+        {
+            body.transform.position += move;
+            if (closing && axis == 0) { body.velocity.x = together; }
+            if (closing && axis == 1) { body.velocity.y = together; }
         }
 
         public static RaycastHit2D Raycast(Vector2 origin, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
