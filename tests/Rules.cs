@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using SP;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -127,6 +126,7 @@ public class Rules
 		jet.Use(p[3]);
 		level.Play("1");
 		Assert.Equal(new[] { p[2].GetComponent<Rigidbody2D>() }, jet.GetComponentsInChildren<SpringJoint2D>().Select(j => j.connectedBody));
+		Put(p[1], -8);
 		jet.Use(p[3]);
 		Assert.Equal(jet.centralSeat.position, p[3].transform.position);
 
@@ -170,6 +170,7 @@ public class Rules
 		float w = cam.orthographicSize * cam.aspect, h = cam.orthographicSize;
 		Put(level.Island, 40, 0);
 		level.Play("1");
+		Assert.Equal(2, Arrows().Length);
 		foreach (SpriteRenderer a in Arrows())
 		{
 			Assert.InRange(a.transform.position.x - cam.transform.position.x, w * 0.8f, w);
