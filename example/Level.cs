@@ -189,7 +189,7 @@ public class Level
 		}
 		UnityEngine.Camera cam = UnityEngine.Camera.main;
 		s.AppendLine(string.Format("camera pos {0} size {1:F2}", cam.transform.position, cam.orthographicSize));
-		foreach (SpriteRenderer arrow in UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.gameObject.name == "Arrow(Clone)"))
+		foreach (SpriteRenderer arrow in Arrows())
 		{
 			s.AppendLine(string.Format("arrow pos {0} colour {1}", arrow.transform.position, ColourName(arrow.color)));
 		}
@@ -197,6 +197,12 @@ public class Level
 		s.AppendLine(string.Format("titlecard y {0:F1} prompt alpha {1:F2} completed \"{2}\" y {3:F1}", Titlecard.TitleCard.rectTransform.anchoredPosition.y,
 			Titlecard.StartPrompt.color.a, Titlecard.GameCompletedText.text, Titlecard.GameCompletedText.rectTransform.anchoredPosition.y));
 		return s.ToString();
+	}
+
+	/// <summary>The tracker's off-screen arrows.</summary>
+	public static SpriteRenderer[] Arrows()
+	{
+		return UnityEngine.Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.gameObject.name == "Arrow(Clone)").ToArray();
 	}
 
 	public static string ColourName(Color c)
@@ -290,13 +296,11 @@ public class Level
 		goomba.ShootSound = new AudioClip();
 		goomba.ShootRange = 3;
 		goomba.stopShootRange = 3.5f;
-		goomba.ShotTiming = 1;
 		goomba.DamageAmount = 10;
 
 		shootingGoomba shooter = Enemy<shootingGoomba>("shootingGoomba", Vector3.zero, 8);
 		shooter.BulletPrefab = BulletPrefab<Bullet>("EnemyBullet", Layers.EnemyBullets);
 		shooter.ShotFX = goomba.ShotFX;
-		shooter.ShotTiming = 1;
 		shooter.ShootRange = 6;
 		shooter.stopShootRange = 7;
 
@@ -304,7 +308,6 @@ public class Level
 		turret.turretBarrel = Make("Barrel", new Vector3(0, 0.5f), turret.transform).transform;
 		turret.BulletPrefab = shooter.BulletPrefab;
 		turret.ShotFX = goomba.ShotFX;
-		turret.ShotTiming = 1;
 		turret.ShootRange = 6;
 		turret.stopShootRange = 7;
 		turret.maxMoveSpeed = 0;
@@ -313,7 +316,6 @@ public class Level
 		bat.GetComponent<Rigidbody2D>().gravityScale = 0;
 		bat.BulletPrefab = shooter.BulletPrefab;
 		bat.ShotFX = goomba.ShotFX;
-		bat.ShotTiming = 1;
 		bat.ShootRange = 5;
 		bat.Speed = 3;
 		bat.maxMoveSpeed = 1;
@@ -341,6 +343,7 @@ public class Level
 		T enemy = go.AddComponent<T>();
 		enemy.DeathFX = Explosion();
 		enemy.maxMoveSpeed = 2;
+		enemy.ShotTiming = 1;
 		enemy.leftWatch = Make("LeftWatch", at + new Vector3(-0.6f, -0.4f), go.transform).transform;
 		enemy.rightWatch = Make("RightWatch", at + new Vector3(0.6f, -0.4f), go.transform).transform;
 		Box(Make("Sense", at, go.transform, null, "Ignore Raycast"), sense * 2, sense).isTrigger = true;

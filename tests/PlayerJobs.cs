@@ -4,6 +4,7 @@ using InControl;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using static Scene;
 
 /// <summary>One short test each for jobs 2 to 12, through the level as the start builds it.</summary>
 public class PlayerJobs
@@ -24,9 +25,8 @@ public class PlayerJobs
 
 	static EnemyControl Goomba(Level level, float x)
 	{
-		GameObject goomba = (GameObject)Object.Instantiate(level.Enemies["Goomba"], new Vector3(x, 0.5f), Quaternion.identity);
+		EnemyControl enemy = Spawn<Goomba>(level, x, 0.5f);
 		level.Play("1");
-		EnemyControl enemy = goomba.GetComponent<EnemyControl>();
 		enemy.maxMoveSpeed = 0;
 		return enemy;
 	}
@@ -46,8 +46,6 @@ public class PlayerJobs
 		level.Play(pad > 4 ? "1" : "1 pad" + pad + "." + control);
 		button.RawValue = 0;
 	}
-
-	static float HealthOf(Component c) { return c.GetComponent<Health>().CurrentHealth; }
 
 	[Fact]
 	public void Run()
@@ -205,7 +203,7 @@ public class PlayerJobs
 		Assert.False(level.Island);
 	}
 
-	static int Arrows() { return Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.gameObject.name == "Arrow(Clone)" && r.color == Color.magenta); }
+	static int Arrows() { return Level.Arrows().Count(r => r.color == Color.magenta); }
 
 	[Fact]
 	public void BoardAndLeaveQuinJet()

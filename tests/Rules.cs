@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using Object = UnityEngine.Object;
 
 /// <summary>The rules, branches and error paths the jobs rest on.</summary>
@@ -23,12 +24,6 @@ public class Rules
 
 	static void Put(Component c, float x, float y = 0.5f) { c.transform.position = new Vector3(x, y); }
 
-	static Goomba Goomba(Level level, float x)
-	{
-		return ((GameObject)Object.Instantiate(level.Enemies["Goomba"], new Vector3(x, 0.5f), Quaternion.identity)).GetComponent<Goomba>();
-	}
-
-	static SpriteRenderer[] Arrows() { return Object.FindObjectsOfType<SpriteRenderer>().Where(r => r.gameObject.name == "Arrow(Clone)").ToArray(); }
 
 	[Fact]
 	public void EventsCallInOrderOnceAndOnlyTheirType()
@@ -84,7 +79,7 @@ public class Rules
 		PlayerController[] p = Join(level, 2);
 		Put(p[0], 4);
 		Put(p[1], 6);
-		Goomba e = Goomba(level, -14);
+		Goomba e = Spawn<Goomba>(level, -14, 0.5f);
 		e.maxMoveSpeed = 0;
 		level.Play("1");
 		e.aggression = EnemyControl.Aggression.Aggressive;
@@ -170,20 +165,20 @@ public class Rules
 		float w = cam.orthographicSize * cam.aspect, h = cam.orthographicSize;
 		Put(level.Island, 40, 0);
 		level.Play("1");
-		Assert.Equal(2, Arrows().Length);
-		foreach (SpriteRenderer a in Arrows())
+		Assert.Equal(2, Level.Arrows().Length);
+		foreach (SpriteRenderer a in Level.Arrows())
 		{
 			Assert.InRange(a.transform.position.x - cam.transform.position.x, w * 0.8f, w);
 			Assert.InRange(a.transform.position.y - cam.transform.position.y, -1, 1);
 		}
 		Put(level.Island, 0, 40);
 		level.Play("1");
-		foreach (SpriteRenderer a in Arrows())
+		foreach (SpriteRenderer a in Level.Arrows())
 		{
 			Assert.InRange(a.transform.position.y - cam.transform.position.y, h * 0.8f, h);
 			Assert.InRange(a.transform.position.x - cam.transform.position.x, -1, 1);
 		}
-		Assert.Equal(2, Arrows().Length);
+		Assert.Equal(2, Level.Arrows().Length);
 	}
 
 	[Fact]
@@ -194,7 +189,7 @@ public class Rules
 		Put(p, -19);
 		Put(level.QuinJet, 40, 3);
 		int frames = 0;
-		while (!Arrows().Any(a => a.color == Color.red) && frames++ < 120) { level.Play("1"); }
+		while (!Level.Arrows().Any(a => a.color == Color.red) && frames++ < 120) { level.Play("1"); }
 		level.Play("59");
 		Assert.True(p);
 		level.Play("2");

@@ -3,6 +3,7 @@ using System.Linq;
 using InControl;
 using UnityEngine;
 using Xunit;
+using static Scene;
 using Object = UnityEngine.Object;
 
 /// <summary>One short test a job of the world around the players: enemies, effects, cameras and helpers.</summary>
@@ -12,11 +13,6 @@ public class WorldJobs
 	{
 		level.Play("1 pad" + pad + ".Action1");
 		return Object.FindObjectsOfType<PlayerController>().Last();
-	}
-
-	static T Spawn<T>(Level level, float x, float y) where T : EnemyControl
-	{
-		return ((GameObject)Object.Instantiate(level.Enemies[typeof(T).Name], new Vector3(x, y), Quaternion.identity)).GetComponent<T>();
 	}
 
 	static bool Within(int frames, Func<bool> seen)
@@ -32,8 +28,6 @@ public class WorldJobs
 	static void Steps(int frames) { Within(frames, () => false); }
 
 	static bool Fired<T>(Func<float, bool> vx) where T : Bullet { return Object.FindObjectsOfType<T>().Any(b => vx(b.GetComponent<Rigidbody2D>().velocity.x)); }
-
-	static float Health(Component c) { return c.GetComponent<Health>().CurrentHealth; }
 
 	static EnemyControl[] Spawned(Level level) { return Object.FindObjectsOfType<EnemyControl>().Where(e => e != level.AATurret).ToArray(); }
 
@@ -59,7 +53,7 @@ public class WorldJobs
 		Goomba goomba = Spawn<Goomba>(level, 18.5f, 0.5f);
 		level.Play("120");
 		Assert.Equal(pc.transform, goomba.currentEnemy);
-		Assert.True(goomba.transform.position.x < 17 && Health(pc) < 100 && !Fired<Bullet>(vx => true));
+		Assert.True(goomba.transform.position.x < 17 && HealthOf(pc) < 100 && !Fired<Bullet>(vx => true));
 		Object.Destroy(goomba.gameObject);
 
 		Spawn<shootingGoomba>(level, 11, 0.5f);
@@ -91,7 +85,7 @@ public class WorldJobs
 		pc.transform.position = new Vector3(-10, 5);
 		level.Play("90");
 		Assert.Equal(pc.transform, bat.currentEnemy);
-		Assert.True(bat.GetComponent<Rigidbody2D>().velocity.magnitude < 0.1f && Health(pc) < 100);
+		Assert.True(bat.GetComponent<Rigidbody2D>().velocity.magnitude < 0.1f && HealthOf(pc) < 100);
 	}
 
 	[Fact]
@@ -186,7 +180,7 @@ public class WorldJobs
 		Assert.Equal(new[] { true, false }, drawn);
 	}
 
-	static int Arrows(Color colour) { return Object.FindObjectsOfType<SpriteRenderer>().Count(r => r.gameObject.name == "Arrow(Clone)" && r.color == colour); }
+	static int Arrows(Color colour) { return Level.Arrows().Count(r => r.color == colour); }
 
 	[Fact]
 	public void OffscreenTracking()
