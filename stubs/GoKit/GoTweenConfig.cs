@@ -21,7 +21,6 @@ public class GoTweenConfig
 		public bool relative;
 		public Vector3 vector;
 		public Quaternion rotation;
-		public GoShakeType shakeType;
 		public int frameMod;
 		public bool useLocalProperties;
 	}
@@ -31,38 +30,27 @@ public class GoTweenConfig
 	/// <summary>Tweens localScale to end (to start + end when relative).</summary>
 	public GoTweenConfig scale( Vector3 end, bool relative = false )
 	{
-		Property p = new Property();
-		p.kind = Kind.Scale;
-		p.vector = end;
-		p.relative = relative;
-		properties.Add( p );
-		return this;
+		return Add( new Property { kind = Kind.Scale, vector = end, relative = relative } );
 	}
 
 	/// <summary>Tweens localRotation to end (to start * end when relative).</summary>
 	public GoTweenConfig rotation( Quaternion end, bool relative = false )
 	{
-		Property p = new Property();
-		p.kind = Kind.Rotation;
-		p.rotation = end;
-		p.relative = relative;
-		properties.Add( p );
-		return this;
+		return Add( new Property { kind = Kind.Rotation, rotation = end, relative = relative } );
 	}
 
 	/// <summary>
 	/// Shakes the position (localPosition when useLocalProperties) by a random offset of up to
 	/// amount per axis, every frameMod-th frame, dying away linearly; the position is put back at
-	/// the end.
+	/// the end. Only GoShakeType.Position exists.
 	/// </summary>
 	public GoTweenConfig shake( Vector3 amount, GoShakeType type, int frameMod = 1, bool useLocalProperties = false )
 	{
-		Property p = new Property();
-		p.kind = Kind.Shake;
-		p.vector = amount;
-		p.shakeType = type;
-		p.frameMod = frameMod < 1 ? 1 : frameMod;
-		p.useLocalProperties = useLocalProperties;
+		return Add( new Property { kind = Kind.Shake, vector = amount, frameMod = frameMod < 1 ? 1 : frameMod, useLocalProperties = useLocalProperties } );
+	}
+
+	GoTweenConfig Add( Property p )
+	{
 		properties.Add( p );
 		return this;
 	}
