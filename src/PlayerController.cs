@@ -345,9 +345,9 @@ public class PlayerController : MonoBehaviour {
         GameObject.Instantiate(this.ShotFX, bulletSpawnPos, Quaternion.identity);
         this._audioSource.PlayOneShot(this.ShootSound);
 
-        // Pushback is added in the aim direction, the same sign as the shot.
-        _vSpeed += ShotPushback * _lastInput.y;
-        _xSpeed += ShotPushback * _lastInput.x;
+        // Pushback is added against the aim direction, the opposite sign to the shot.
+        _vSpeed -= ShotPushback * _lastInput.y;
+        _xSpeed -= ShotPushback * _lastInput.x;
     }
 
     void play_jump_animation()

@@ -112,9 +112,8 @@ public class ShootingBat : EnemyControl
         }
         else
         {
-            // This direction is not normalized, so acceleration grows with distance;
-            // ClampMagnitude still caps speed at Speed.
-            move(direction);
+            // ClampMagnitude caps speed at Speed.
+            move(direction.normalized);
         }
     }
 

@@ -105,6 +105,8 @@ public class PlayerJobs
 		Assert.Equal(near.transform, goomba.currentEnemy);
 		level.Play("13 pad2.Action2 pad2.RightStick=-1,0");
 		Assert.True(Body(Object.FindObjectsOfType<Bullet>().Single()).velocity.x < -19);
+		// pushed back, away from the aim
+		Assert.True(Body(shooter).velocity.x > 0);
 		level.Play("10");
 		Assert.Equal(40, HealthOf(goomba));
 		// Leaving and entering its range again makes it pick a target anew: the shooter, not the nearest.

@@ -86,6 +86,10 @@ public class WorldJobs
 		level.Play("90");
 		Assert.Equal(pc.transform, bat.currentEnemy);
 		Assert.True(bat.GetComponent<Rigidbody2D>().velocity.magnitude < 0.1f && HealthOf(pc) < 100);
+		// out of range it chases at its Acceleration, whatever the distance
+		pc.transform.position = bat.transform.position + new Vector3(7, 0);
+		level.Play("1");
+		Assert.Equal(bat.Acceleration * Time.deltaTime, bat.GetComponent<Rigidbody2D>().velocity.x, 2);
 	}
 
 	[Fact]
