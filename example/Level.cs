@@ -20,6 +20,8 @@ public class Level
 	public SpawnControl Spawner;
 	public AATurret AATurret;
 	public GameCamera Camera;
+	public SmartCamera SmartCamera;
+	public JetpackJump Jumper;
 	public CharacterTracker Tracker;
 	public CloudManager Clouds;
 	public TitlecardManager Titlecard;
@@ -30,9 +32,24 @@ public class Level
 	static readonly Color[] colours = { Color.red, Color.blue, Color.green, Color.yellow };
 	static readonly string[] colourNames = { "red", "blue", "green", "yellow" };
 	static readonly Material harrisSprites = new Material("HarrisSprites");
+	static readonly Material particles = new Material("Particles");
 
-	public static Level Build(int seed = 1)
+	/// <summary>
+	/// The level, with the camera and jetpack rigs the scene uses, or another named by the rig:
+	/// `SmartCamera`, or `JetpackJump <FireMode> <Directionality>` for an added jumper. Null, once
+	/// reported, for an unknown rig.
+	/// </summary>
+	public static Level Build(int seed = 1, params string[] rig)
 	{
+		JetpackJump.FireMode fireMode = 0;
+		JetpackJump.Directionality directionality = 0;
+		bool smart = rig.SequenceEqual(new[] { "SmartCamera" });
+		bool jumper = rig.Length == 3 && rig[0] == "JetpackJump" && Mode(rig[1], out fireMode) && Mode(rig[2], out directionality);
+		if (rig.Length > 0 && !smart && !jumper)
+		{
+			System.Console.WriteLine("unknown rig, not played: " + string.Join(" ", rig));
+			return null;
+		}
 		Engine.Reset(seed);
 		Level level = new Level();
 		Make("InControl").AddComponent<InControlManager>();
@@ -71,10 +88,30 @@ public class Level
 
 		GameObject cam = Make("Main Camera", new Vector3(0, 0.5f, -10), null, "MainCamera");
 		cam.AddComponent<UnityEngine.Camera>().orthographicSize = 5;
-		level.Camera = cam.AddComponent<GameCamera>();
-		level.Camera.StartupTargets = new Collider2D[0];
-		level.Camera.ZoomFactor = 1.6f;
-		level.Camera.PriorityTarget = level.QuinJet.GetComponent<Collider2D>();
+		if (smart)
+		{
+			level.SmartCamera = cam.AddComponent<SmartCamera>();
+			level.Director.PlayerCharacterPrefab.AddComponent<CameraFollowTarget>();
+			level.QuinJet.gameObject.AddComponent<CameraFollowTarget>();
+		}
+		else
+		{
+			level.Camera = cam.AddComponent<GameCamera>();
+			level.Camera.StartupTargets = new Collider2D[0];
+			level.Camera.ZoomFactor = 1.6f;
+			level.Camera.PriorityTarget = level.QuinJet.GetComponent<Collider2D>();
+		}
+		if (jumper)
+		{
+			GameObject go = Make("Jumper", level.Director.SpawnPoint.position);
+			Body(go, false, 1);
+			Box(go, 1, 1);
+			Sprite(Make("Sprite", go.transform.position, go.transform));
+			Make("Jet", go.transform.position, go.transform).AddComponent<ParticleSystem>();
+			level.Jumper = go.AddComponent<JetpackJump>();
+			level.Jumper.fMode = fireMode;
+			level.Jumper.directionality = directionality;
+		}
 
 		level.Tracker = Make("CharacterTracker").AddComponent<CharacterTracker>();
 		level.Tracker.StartFollowTargets = new FollowTarget[0];
@@ -152,6 +189,12 @@ public class Level
 		return true;
 	}
 
+	/// <summary>The mode of that name; numbers are not names.</summary>
+	static bool Mode<T>(string name, out T mode) where T : struct
+	{
+		return Enum.TryParse(name, out mode) && Enum.GetNames(typeof(T)).Contains(name);
+	}
+
 	static bool Refuse(string what)
 	{
 		System.Console.WriteLine("unknown key or control, line skipped: " + what);
@@ -165,22 +208,30 @@ public class Level
 		s.AppendLine(string.Format("== frame {0} time {1:F2}", Engine.frame, Time.time));
 		foreach (PlayerController pc in UnityEngine.Object.FindObjectsOfType<PlayerController>())
 		{
-			s.AppendLine(string.Format("character {0} pos {1} vel {2} grounded {3} fuel {4:F0} health {5:F0} crystal {6} scale {7}",
+			s.AppendLine(string.Format("character {0} pos {1} vel {2} grounded {3} fuel {4:F0} health {5:F0} crystal {6} scale {7} flash {8:F2}",
 				ColourName(pc.Player.playerColour), pc.transform.position, pc.GetComponent<Rigidbody2D>().velocity, pc.Grounded,
 				pc.GetComponent<Fuel>().CurrentFuel, pc.GetComponent<Health>().CurrentHealth, pc._hasCrystal,
-				pc.GetComponentInChildren<SpriteRenderer>().transform.localScale));
+				pc.GetComponentInChildren<SpriteRenderer>().transform.localScale, Flash(pc)));
 		}
 		if (QuinJet)
 		{
-			s.AppendLine(string.Format("quinjet pos {0} rot {1:F1} health {2:F0} pilot {3} riders {4}", QuinJet.transform.position,
+			s.AppendLine(string.Format("quinjet pos {0} rot {1:F1} health {2:F0} pilot {3} riders {4} flash {5:F2}", QuinJet.transform.position,
 				QuinJet.GetComponent<Rigidbody2D>().rotation, QuinJet.GetComponent<Health>().CurrentHealth, Pilot ? ColourName(Pilot.playerColour) : "-",
-				string.Join(",", QuinJet.GetComponentsInChildren<SpringJoint2D>().Select(j => ColourName(j.connectedBody.GetComponent<PlayerController>().Player.playerColour)))));
+				string.Join(",", QuinJet.GetComponentsInChildren<SpringJoint2D>().Select(j => ColourName(j.connectedBody.GetComponent<PlayerController>().Player.playerColour))),
+				Flash(QuinJet)));
 		}
 		foreach (EnemyControl e in UnityEngine.Object.FindObjectsOfType<EnemyControl>())
 		{
-			s.AppendLine(string.Format("enemy {0} pos {1} health {2:F0} target {3}", e.GetType().Name, e.transform.position,
-				e.GetComponent<Health>().CurrentHealth, e.currentEnemy ? e.currentEnemy.name : "-"));
+			s.AppendLine(string.Format("enemy {0} pos {1} health {2:F0} target {3} flash {4:F2}", e.GetType().Name, e.transform.position,
+				e.GetComponent<Health>().CurrentHealth, e.currentEnemy ? e.currentEnemy.name : "-", Flash(e)));
 		}
+		if (Jumper)
+		{
+			s.AppendLine(string.Format("jumper pos {0} vel {1} scale {2}", Jumper.transform.position, Jumper.GetComponent<Rigidbody2D>().velocity,
+				Jumper.GetComponentInChildren<SpriteRenderer>().transform.localScale));
+		}
+		s.AppendLine("shots" + Count(UnityEngine.Object.FindObjectsOfType<Bullet>()));
+		s.AppendLine("effects" + Count(UnityEngine.Object.FindObjectsOfType<BasicExplosion>()) + Count(UnityEngine.Object.FindObjectsOfType<SmokeParticle>()));
 		foreach (PowerCrystal c in UnityEngine.Object.FindObjectsOfType<PowerCrystal>()) { s.AppendLine("crystal pos " + c.transform.position); }
 		if (Island)
 		{
@@ -188,15 +239,36 @@ public class Level
 				!Island.GetComponent<Rigidbody2D>().isKinematic, Island.islandVisual.GetComponent<SpriteRenderer>().color.a));
 		}
 		UnityEngine.Camera cam = UnityEngine.Camera.main;
-		s.AppendLine(string.Format("camera pos {0} size {1:F2}", cam.transform.position, cam.orthographicSize));
+		s.AppendLine(string.Format("camera pos {0} size {1:F2}{2}", cam.transform.position, cam.orthographicSize,
+			SmartCamera ? " debug " + (SmartCamera.IsDebugDrawEnabled ? "on" : "off") : ""));
 		foreach (SpriteRenderer arrow in Arrows())
 		{
 			s.AppendLine(string.Format("arrow pos {0} colour {1}", arrow.transform.position, ColourName(arrow.color)));
 		}
-		s.AppendLine("clouds " + UnityEngine.Object.FindObjectsOfType<BackgroundCloud>().Length);
+		s.Append("clouds");
+		foreach (var layer in new[] { ("near", Clouds.nearCloudSprites), ("mid", Clouds.midCloudSprites), ("far", Clouds.farCloudSprites) })
+		{
+			BackgroundCloud[] clouds = UnityEngine.Object.FindObjectsOfType<BackgroundCloud>().Where(c => layer.Item2.Contains(c.GetComponent<SpriteRenderer>().sprite)).ToArray();
+			float[] xs = clouds.Select(c => c.transform.position.x).DefaultIfEmpty().ToArray();
+			float[] speeds = clouds.Select(c => Mathf.Abs(c.GetComponent<Rigidbody2D>().velocity.x)).DefaultIfEmpty().ToArray();
+			s.Append(string.Format(" {0} {1} x {2:F1}..{3:F1} speed {4:F2}..{5:F2}", layer.Item1, clouds.Length, xs.Min(), xs.Max(), speeds.Min(), speeds.Max()));
+		}
+		s.AppendLine();
 		s.AppendLine(string.Format("titlecard y {0:F1} prompt alpha {1:F2} completed \"{2}\" y {3:F1}", Titlecard.TitleCard.rectTransform.anchoredPosition.y,
 			Titlecard.StartPrompt.color.a, Titlecard.GameCompletedText.text, Titlecard.GameCompletedText.rectTransform.anchoredPosition.y));
 		return s.ToString();
+	}
+
+	/// <summary>The things counted by the template they were made from, e.g. " PlayerBullet 2".</summary>
+	static string Count(IEnumerable<Component> things)
+	{
+		return string.Concat(things.GroupBy(t => t.name.Replace("(Clone)", "")).Select(g => " " + g.Key + " " + g.Count()));
+	}
+
+	/// <summary>The red of the sprite material's damage flash.</summary>
+	static float Flash(Component c)
+	{
+		return c.GetComponentInChildren<SpriteRenderer>().sharedMaterials[0].GetColor("_Highlight").r;
 	}
 
 	/// <summary>The tracker's off-screen arrows.</summary>
@@ -233,6 +305,11 @@ public class Level
 		sprite.AddComponent<SpriteShaderHelper>();
 		Make("JetBurst", Vector3.zero, go.transform).AddComponent<ParticleSystem>().maxParticles = 40;
 		Make("JetTrail", Vector3.zero, go.transform).AddComponent<ParticleSystem>().emissionRate = 10;
+		foreach (ParticleSystem jet in go.transform.GetComponentsInChildren<ParticleSystem>())
+		{
+			jet.gameObject.AddComponent<Renderer>();
+			jet.gameObject.AddComponent<PMan>().materials = new[] { particles };
+		}
 		return Engine.Template(go);
 	}
 
@@ -243,7 +320,7 @@ public class Level
 		Box(go, 4, 1);
 		go.AddComponent<Health>().MaxHealth = 500;
 		go.AddComponent<AudioSource>();
-		Sprite(Make("Hull", at, go.transform));
+		Sprite(Make("Hull", at, go.transform)).gameObject.AddComponent<SpriteShaderHelper>();
 		QuinJet jet = go.AddComponent<QuinJet>();
 		jet.thrustFactor = 10000;
 		jet.rollForce = 2000;

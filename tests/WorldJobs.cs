@@ -158,30 +158,22 @@ public class WorldJobs
 	[Fact]
 	public void SmartCamera()
 	{
-		Engine.Reset();
-		GameObject cam = new GameObject("Camera") { tag = "MainCamera" };
-		cam.transform.position = new Vector3(0, 0, -10);
-		cam.AddComponent<Camera>();
-		SmartCamera smart = cam.AddComponent<SmartCamera>();
-		CameraFollowTarget a = new GameObject("A").AddComponent<CameraFollowTarget>();
-		CameraFollowTarget b = new GameObject("B").AddComponent<CameraFollowTarget>();
-		a.transform.position = new Vector3(4, 0);
-		b.transform.position = new Vector3(0, 2);
-		Steps(300);
-		Assert.True(Vector3.Distance(new Vector3(2, 1, -10), cam.transform.position) < 0.01f);
-		b.enabled = false;
-		Steps(300);
-		Assert.True(Vector3.Distance(new Vector3(4, 0, -10), cam.transform.position) < 0.01f);
+		Level level = Level.Build(1, "SmartCamera");
+		Transform cam = Camera.main.transform;
+		PlayerController pc = Join(level);
+		level.Play("300");
+		Vector3 average = (pc.transform.position + level.QuinJet.transform.position) / 2 + new Vector3(0, 0, -10);
+		Assert.True(Vector3.Distance(average, cam.position) < 0.01f);
+		level.Play("1 pad1.DPadUp");
+		level.Play("300");
+		Assert.True(Vector3.Distance(level.QuinJet.transform.position + new Vector3(0, 0, -10), cam.position) < 0.01f);
 		Events.instance.Raise(new CameraShakeEvent(1, 1, false));
-		Assert.True(Within(10, () => Vector3.Distance(new Vector3(4, 0, -10), cam.transform.position) > 0.05f));
-		bool[] drawn = new bool[2];
-		for (int i = 0; i < 4; i++)
-		{
-			Engine.Hold(i % 2 == 0 ? new[] { KeyCode.F1 } : new KeyCode[0]);
-			Engine.Step();
-			drawn[i / 2] = smart.IsDebugDrawEnabled;
-		}
-		Assert.Equal(new[] { true, false }, drawn);
+		Assert.True(Within(10, () => Vector3.Distance(level.QuinJet.transform.position + new Vector3(0, 0, -10), cam.position) > 0.05f));
+		level.Play("1 F1");
+		bool drawn = level.SmartCamera.IsDebugDrawEnabled;
+		level.Play("1");
+		level.Play("1 F1");
+		Assert.Equal(new[] { true, false }, new[] { drawn, level.SmartCamera.IsDebugDrawEnabled });
 	}
 
 	static int Arrows(Color colour) { return Level.Arrows().Count(r => r.color == colour); }
@@ -224,38 +216,24 @@ public class WorldJobs
 	[Fact]
 	public void JetpackJumpModes()
 	{
-		Engine.Reset();
-		InputManager.Devices.Clear();
-		InputDevice pad = new InputDevice();
-		InputManager.AttachDevice(pad);
-		new GameObject("InControl").AddComponent<InControlManager>();
-		pad.LeftStick.RawVector = new Vector2(-1, 0);
-		Engine.Step();
-		GameObject go = new GameObject("Jumper");
-		Rigidbody2D body = go.AddComponent<Rigidbody2D>();
-		body.gravityScale = 0;
-		GameObject sprite = new GameObject("Sprite");
-		sprite.AddComponent<SpriteRenderer>();
-		sprite.transform.SetParent(go.transform);
-		JetpackJump jet = go.AddComponent<JetpackJump>();
-		Engine.Hold(new[] { KeyCode.Space });
-		Steps(60);
-		Assert.Equal(new Vector3(1.4f, 0.3f, 1), sprite.transform.localScale);
+		Assert.Null(Level.Build(1, "JetpackJump", "Burst", "Sideways"));
+		Level level = Level.Build(1, "JetpackJump", "Burst", "StraightUp");
+		Rigidbody2D body = level.Jumper.GetComponent<Rigidbody2D>();
+		level.Play("30 Space");
+		level.Play("30 Space pad1.LeftStick=-1,0");
+		Assert.Equal(new Vector3(1.4f, 0.3f, 1), level.Jumper.GetComponentInChildren<SpriteRenderer>().transform.localScale);
 		Assert.Equal(-10, body.velocity.x, 0.1f);
-		Engine.Hold(new KeyCode[0]);
-		Engine.Step();
+		level.Play("1");
 		// a full charge leaps at 0.7 of jetForce 7
 		Assert.Equal(4.9f, body.velocity.y, 0.1f);
 
-		jet.fMode = JetpackJump.FireMode.ContinuousOnPress;
-		jet.directionality = JetpackJump.Directionality.AnyDirection;
-		body.velocity = Vector2.zero;
-		Engine.Hold(new[] { KeyCode.Space });
-		Steps(30);
+		level = Level.Build(1, "JetpackJump", "ContinuousOnPress", "AnyDirection");
+		body = level.Jumper.GetComponent<Rigidbody2D>();
+		level.Play("30 Space pad1.LeftStick=-1,0");
 		Assert.Equal(-7, body.velocity.x, 0.1f);
-		// after maxJetTime the stick steers at moveSpd again
-		Steps(60);
-		Assert.Equal(-10, body.velocity.x, 0.1f);
+		// on release the stick steers at moveSpd again
+		level.Play("25 pad1.LeftStick=1,0");
+		Assert.Equal(10, body.velocity.x, 0.1f);
 	}
 
 	[Fact]
@@ -280,14 +258,12 @@ public class WorldJobs
 	[Fact]
 	public void ParticleMaterials()
 	{
-		Engine.Reset();
-		GameObject go = new GameObject("Particles");
-		go.AddComponent<ParticleSystem>();
-		Renderer renderer = go.AddComponent<Renderer>();
-		Material[] materials = { new Material("Fire"), new Material("Smoke") };
-		go.AddComponent<PMan>().materials = materials;
-		Engine.Step();
-		Assert.Equal(materials, renderer.sharedMaterials);
+		Level level = Level.Build();
+		PlayerController pc = Join(level);
+		level.Play("1");
+		Renderer[] renderers = pc.GetComponentsInChildren<PMan>().Select(p => p.GetComponent<Renderer>()).ToArray();
+		Assert.Equal(new[] { "JetBurst", "JetTrail" }, renderers.Select(r => r.name));
+		Assert.All(renderers, r => Assert.Equal("Particles", r.sharedMaterials.Single().name));
 	}
 
 	[Fact]

@@ -5,8 +5,9 @@ namespace InControl
 {
 	/// <summary>
 	/// Holds the attached devices and updates them. ActiveDevice is the device that last got new
-	/// input (the first in Devices when several get it in the same update); while there is none, or
-	/// it was removed from Devices, it is a device with nothing pressed.
+	/// input (the first in Devices when several get it in the same update); while no device in
+	/// Devices has had input it is the first attached one, and with no devices it is a device with
+	/// nothing pressed.
 	/// </summary>
 	public static class InputManager
 	{
@@ -19,11 +20,11 @@ namespace InControl
 		{
 			get
 			{
-				if (activeDevice == null || Devices == null || !Devices.Contains( activeDevice ))
+				if (Devices == null || Devices.Count == 0)
 				{
 					return nullDevice;
 				}
-				return activeDevice;
+				return Devices.Contains( activeDevice ) ? activeDevice : Devices[0];
 			}
 		}
 
