@@ -246,9 +246,10 @@ public class Level
 			s.AppendLine(string.Format("arrow pos {0} colour {1}", arrow.transform.position, ColourName(arrow.color)));
 		}
 		s.Append("clouds");
+		BackgroundCloud[] allClouds = UnityEngine.Object.FindObjectsOfType<BackgroundCloud>();
 		foreach (var layer in new[] { ("near", Clouds.nearCloudSprites), ("mid", Clouds.midCloudSprites), ("far", Clouds.farCloudSprites) })
 		{
-			BackgroundCloud[] clouds = UnityEngine.Object.FindObjectsOfType<BackgroundCloud>().Where(c => layer.Item2.Contains(c.GetComponent<SpriteRenderer>().sprite)).ToArray();
+			BackgroundCloud[] clouds = allClouds.Where(c => layer.Item2.Contains(c.GetComponent<SpriteRenderer>().sprite)).ToArray();
 			float[] xs = clouds.Select(c => c.transform.position.x).DefaultIfEmpty().ToArray();
 			float[] speeds = clouds.Select(c => Mathf.Abs(c.GetComponent<Rigidbody2D>().velocity.x)).DefaultIfEmpty().ToArray();
 			s.Append(string.Format(" {0} {1} x {2:F1}..{3:F1} speed {4:F2}..{5:F2}", layer.Item1, clouds.Length, xs.Min(), xs.Max(), speeds.Min(), speeds.Max()));
