@@ -181,10 +181,10 @@ public class PlayerJobs
 		PlayerController pc = Join(level, 1);
 		level.Island.transform.position = new Vector3(-40, 4);
 		level.Play("2");
-		Assert.Equal(2, Arrows());
+		Assert.Equal(2, Arrows(Color.magenta));
 		pc.transform.position = new Vector3(-41, 5);
 		level.Play("1 pad1.Action4");
-		Assert.Equal(1, Arrows());
+		Assert.Equal(1, Arrows(Color.magenta));
 		level.Play("1");
 		Assert.True(pc._hasCrystal);
 		Assert.Equal(pc.MassWithCrystal, Body(pc).mass);
@@ -204,8 +204,6 @@ public class PlayerJobs
 		level.Play("40");
 		Assert.False(level.Island);
 	}
-
-	static int Arrows() { return Level.Arrows().Count(r => r.color == Color.magenta); }
 
 	[Fact]
 	public void BoardAndLeaveQuinJet()

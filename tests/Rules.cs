@@ -189,7 +189,7 @@ public class Rules
 		Put(p, -19);
 		Put(level.QuinJet, 40, 3);
 		int frames = 0;
-		while (!Level.Arrows().Any(a => a.color == Color.red) && frames++ < 120) { level.Play("1"); }
+		while (Arrows(Color.red) == 0 && frames++ < 120) { level.Play("1"); }
 		level.Play("59");
 		Assert.True(p);
 		level.Play("2");

@@ -176,8 +176,6 @@ public class WorldJobs
 		Assert.Equal(new[] { true, false }, new[] { drawn, level.SmartCamera.IsDebugDrawEnabled });
 	}
 
-	static int Arrows(Color colour) { return Level.Arrows().Count(r => r.color == colour); }
-
 	[Fact]
 	public void OffscreenTracking()
 	{
