@@ -237,6 +237,10 @@ public class CharacterTracker : MonoBehaviour {
 		}
 		// If no match is found, deadTarget is null and Remove does nothing.
 		_followTargets.Remove( deadTarget );
+		if( deadTarget != null )
+		{
+			Destroy( deadTarget.Indicator );
+		}
 	}
 	
 	/// <summary>
@@ -251,6 +255,7 @@ public class CharacterTracker : MonoBehaviour {
 			{
 				if( _followTargets[i].ToFollow == e.NewPilotPlayerController.transform )
 				{
+					Destroy( _followTargets[i].Indicator );
 					_followTargets.Remove( _followTargets[i]);
 					break;
 				}

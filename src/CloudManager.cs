@@ -95,7 +95,7 @@ public class CloudManager : MonoBehaviour
 			camPos.z = 0.0f;
 			
 			//move the cloud to the right side of the camera
-			cloud.transform.position = camPos + new Vector3(mainCam.orthographicSize * mainCam.aspect, Random.Range(-mainCam.orthographicSize, mainCam.orthographicSize), 0.0f);
+			cloud.transform.position = camPos + new Vector3(mainCam.orthographicSize * mainCam.aspect + cloud.GetComponent<SpriteRenderer>().bounds.extents.x, Random.Range(-mainCam.orthographicSize, mainCam.orthographicSize), 0.0f);
 		}
 	}
 }

@@ -196,7 +196,7 @@ public class EnemyControl : MonoBehaviour
             {
                 if (watchedEnemies[i] != null)
                 {
-                    float curMinDist = Vector3.Distance(transform.position, currentEnemy.position);
+                    float curMinDist = currentEnemy != null ? Vector3.Distance(transform.position, currentEnemy.position) : Mathf.Infinity;
                     float newMinDist = Vector3.Distance(transform.position, watchedEnemies[i].position);
                     if (newMinDist < curMinDist)
                     {
@@ -225,7 +225,7 @@ public class EnemyControl : MonoBehaviour
                 {
                     if (watchedEnemies[i] != null)
                     {
-                        float curMinDist = Vector3.Distance(transform.position, currentEnemy.position);
+                        float curMinDist = currentEnemy != null ? Vector3.Distance(transform.position, currentEnemy.position) : Mathf.Infinity;
                         float newMinDist = Vector3.Distance(transform.position, watchedEnemies[i].position);
                         if (newMinDist < curMinDist)
                         {
@@ -287,6 +287,8 @@ public class EnemyControl : MonoBehaviour
 
     protected virtual void AttackUpdate()
     {
+        // The edge is checked on the target's side, whichever way the patrol last faced.
+        curDirection = new Vector2(currentEnemy.position.x < transform.position.x ? -1f : 1f, 0f);
         if (CheckForEdge())
         {
             rigidBody.velocity = new Vector2(0f, rigidBody.velocity.y);

@@ -72,7 +72,7 @@ public class GameCamera : MonoBehaviour {
 
 	void FixedUpdate () 
 	{		
-		// _followTargets must not be empty; calculate_bounds indexes [0].
+		// Destroyed targets are dropped; with none left, the last bounds are kept.
 		_followBounds = calculate_bounds();
 		Vector3 followPoint = _followBounds.center;
 
@@ -120,7 +120,8 @@ public class GameCamera : MonoBehaviour {
 
 	private Bounds calculate_bounds ()
 	{
-		Bounds bounds = _followTargets [0].bounds;
+		_followTargets.RemoveAll (target => target == null);
+		Bounds bounds = _followTargets.Count > 0 ? _followTargets [0].bounds : _followBounds;
 		foreach(var target in _followTargets)
 		{
 			bounds.Encapsulate (target.bounds);

@@ -65,7 +65,7 @@ public class Minigun : MonoBehaviour {
         {
             dir = pilotPlayer.InputDevice.RightStick.Vector.normalized;
         }
-        Vector3 fireDirection = Quaternion.AngleAxis(Random.Range(0f, 10f), new Vector3(0, 0, 1)) * (Vector3)dir;
+        Vector3 fireDirection = Quaternion.AngleAxis(Random.Range(-5f, 5f), new Vector3(0, 0, 1)) * (Vector3)dir;
         shot.Fire(transform, muzzleSpeed, fireDirection.normalized);
         Instantiate(this.ShotFX, bulletSpawnPos, Quaternion.identity);
         // Played 10 units toward the camera side on z, with the same offset QuinJet uses for its

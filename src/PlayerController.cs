@@ -152,7 +152,7 @@ public class PlayerController : MonoBehaviour {
         // the rigidbody.
         _rigidbody.velocity = new Vector2(_xSpeed, _vSpeed);
 
-        if (_player.InputDevice.DPadUp.WasPressed)
+        if (DEBUG && _player.InputDevice.DPadUp.WasPressed)
         {
             GetComponent<Health>().TakeDamage(100000000f, transform);
         }

@@ -213,6 +213,10 @@ public class QuinJet : MonoBehaviour, IUsable {
     void OnDeath(Transform dead)
     {
         MasterExploder.SpawnExplosionAt(transform.position, 25f);
+        if (pilotPlayer != null)
+        {
+            OnPlayerUseButtonPressed(pilotPlayer);
+        }
         // Losing the craft ends the game as a loss.
         Events.instance.Raise(new GameCompletedEvent(false));
         Destroy(gameObject);

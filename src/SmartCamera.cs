@@ -42,6 +42,11 @@ public class SmartCamera : MonoBehaviour
 		zOffset = this.transform.position.z;
 	}
 
+	void OnDestroy()
+	{
+		Events.instance.RemoveListener<CameraShakeEvent> (OnCameraShakeEvent);
+	}
+
 	// Use this for initialization
 	void Start ()
 	{

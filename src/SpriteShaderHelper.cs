@@ -34,6 +34,12 @@ public class SpriteShaderHelper : MonoBehaviour {
         }
     }
 
+    void OnDestroy()
+    {
+        // The copy that .materials made belongs to this object alone.
+        Destroy(spriteMaterial);
+    }
+
     void Update()
     {
         if (isFlashing)

@@ -13,6 +13,8 @@ public class TitlecardManager : MonoBehaviour {
 
 	public float PanSpeed = 5.0f;
 
+	public bool DEBUG;
+
 	private bool _doStartTransition;
 	private bool _doCompleteTransition;
 	private Vector2 _gameCompletedFinalPosition;
@@ -41,10 +43,10 @@ public class TitlecardManager : MonoBehaviour {
 		if (_doCompleteTransition) {
 			update_completed_transition ();
 		}
-		if (Input.GetKeyDown (KeyCode.W)) {
+		if (DEBUG && Input.GetKeyDown (KeyCode.W)) {
 			Events.instance.Raise (new GameCompletedEvent (true));
 		}
-		if (Input.GetKeyDown (KeyCode.L)) {
+		if (DEBUG && Input.GetKeyDown (KeyCode.L)) {
 			Events.instance.Raise (new GameCompletedEvent (false));
 		}
 	}
@@ -73,8 +75,8 @@ public class TitlecardManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// W and L can raise this repeatedly, so the text may switch results after the slide has
-	/// started.
+	/// With DEBUG set, W and L can raise this repeatedly, so the text may switch results after the
+	/// slide has started.
 	/// </summary>
 	private void game_completed_handler (GameCompletedEvent e) {
 		if (e.GameWon) {

@@ -319,6 +319,10 @@ public class PlayerJobs
 		Text text = level.Titlecard.GameCompletedText;
 		Assert.Equal("YOU LOSE", text.text);
 		Assert.InRange(text.rectTransform.anchoredPosition.y, 1, 250);
+		// W and L are debug keys; W also moves a keyboard player up
+		level.Play("1 W");
+		level.Titlecard.DEBUG = true;
+		level.Play("1");
 		level.Play("1 W");
 		level.Play("1 L");
 		Events.instance.RemoveListener(onEnd);

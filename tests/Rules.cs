@@ -76,9 +76,10 @@ public class Rules
 	{
 		Level level = Level.Build();
 		level.Spawner.minEnemies = 0;
-		PlayerController[] p = Join(level, 2);
+		PlayerController[] p = Join(level, 3);
 		Put(p[0], 4);
 		Put(p[1], 6);
+		Put(p[2], 5);
 		Goomba e = Spawn<Goomba>(level, -14, 0.5f);
 		e.maxMoveSpeed = 0;
 		level.Play("1");
@@ -107,6 +108,16 @@ public class Rules
 		Put(p[1], 6);
 		level.Play("2");
 		Assert.Null(e.currentEnemy);
+
+		// the target dies with two others watched: the nearer of them is taken
+		Put(p[0], -11);
+		Put(p[1], -7);
+		Put(p[2], -9);
+		level.Play("2");
+		Assert.Equal(p[0].transform, e.currentEnemy);
+		p[0].GetComponent<Health>().TakeDamage(100, null);
+		level.Play("2");
+		Assert.Equal(p[2].transform, e.currentEnemy);
 	}
 
 	[Fact]
@@ -212,6 +223,7 @@ public class Rules
 	public void TitlecardShowsTheLatestResultAndSlidesDown()
 	{
 		Level level = Level.Build();
+		level.Titlecard.DEBUG = true;
 		level.Play("1");
 		Assert.Equal(300, level.Titlecard.GameCompletedText.rectTransform.anchoredPosition.y);
 		level.Play("1 W");

@@ -36,6 +36,16 @@ public class WorldJobs
 	{
 		Level level = Level.Build();
 		level.Spawner.minEnemies = 0;
+		// chasing a target past the ledge, it stops at the ledge
+		Goomba chaser = Spawn<Goomba>(level, 17, 0.5f);
+		chaser.ShootRange = chaser.stopShootRange = 0;
+		level.Play("1");
+		chaser.aggression = EnemyControl.Aggression.Aggressive;
+		chaser.currentEnemy = new GameObject("Target").transform;
+		chaser.currentEnemy.position = new Vector3(30, 0.5f);
+		level.Play("120");
+		Assert.True(chaser.transform.position.x < 20 && chaser.transform.position.y > 0);
+		Object.Destroy(chaser.gameObject);
 		PlayerController pc = Join(level);
 		pc.transform.position = new Vector3(15, 0.5f);
 		Goomba patrol = Spawn<Goomba>(level, -10, 5);
@@ -138,7 +148,7 @@ public class WorldJobs
 	public void GameCamera()
 	{
 		Level level = Level.Build();
-		Join(level);
+		Join(level).DEBUG = true;
 		Join(level, 2).transform.position = new Vector3(-3, 0.5f);
 		level.Play("180");
 		Transform cam = level.Camera.transform;
@@ -153,6 +163,13 @@ public class WorldJobs
 		Assert.Equal(5, Camera.main.orthographicSize, 0.1f);
 		Events.instance.Raise(new CameraShakeEvent(1, 1, false));
 		Assert.True(Within(10, () => Mathf.Abs(cam.position.x) > 0.1f));
+		// with the QuinJet lost and every character dead, it keeps its last framing
+		level.QuinJet.GetComponent<Health>().TakeDamage(500, null);
+		level.Play("1");
+		foreach (PlayerController pc in Object.FindObjectsOfType<PlayerController>()) { pc.GetComponent<Health>().TakeDamage(100, null); }
+		level.Play("60");
+		Assert.Equal(5, Camera.main.orthographicSize, 0.1f);
+		Assert.DoesNotContain(Engine.Log, l => l.StartsWith("Error:"));
 	}
 
 	[Fact]
@@ -161,6 +178,7 @@ public class WorldJobs
 		Level level = Level.Build(1, "SmartCamera");
 		Transform cam = Camera.main.transform;
 		PlayerController pc = Join(level);
+		pc.DEBUG = true;
 		level.Play("300");
 		Vector3 average = (pc.transform.position + level.QuinJet.transform.position) / 2 + new Vector3(0, 0, -10);
 		Assert.True(Vector3.Distance(average, cam.position) < 0.01f);
@@ -192,6 +210,14 @@ public class WorldJobs
 		level.Play("60");
 		Assert.False(pc);
 		Assert.Equal(0, Arrows(Color.red));
+		// a player dying of damage off screen takes its arrow along
+		PlayerController blue = Join(level, 2);
+		blue.transform.position = new Vector3(60, 10);
+		level.Play("2");
+		Assert.Equal(1, Arrows(Color.blue));
+		blue.GetComponent<Health>().TakeDamage(100, null);
+		level.Play("1");
+		Assert.Equal(0, Arrows(Color.blue));
 	}
 
 	[Fact]
@@ -208,7 +234,8 @@ public class WorldJobs
 		BackgroundCloud cloud = clouds.First(c => Mathf.Abs(c.transform.position.x - cam.transform.position.x) < 5);
 		cloud.transform.position = new Vector3(-100, 0);
 		level.Play("1");
-		Assert.Equal(cam.transform.position.x + cam.orthographicSize * cam.aspect, cloud.transform.position.x, 2);
+		// just past the right edge
+		Assert.Equal(cam.transform.position.x + cam.orthographicSize * cam.aspect + cloud.transform.lossyScale.x / 2, cloud.transform.position.x, 2);
 	}
 
 	[Fact]
@@ -274,6 +301,10 @@ public class WorldJobs
 		Goomba goomba = Spawn<Goomba>(level, -14, 0.5f);
 		level.Play("5");
 		Assert.Equal(new[] { red.transform }, goomba.watchedEnemies);
+		level.Play("1 pad1.DPadUp");
+		Assert.True(red);
+		red.DEBUG = true;
+		level.Play("1");
 		level.Play("1 pad1.DPadUp");
 		Assert.False(red);
 		Assert.True(blue);

@@ -60,6 +60,7 @@ namespace UnityEngine
         public Color color = Color.white;
         public Sprite sprite;
         [NonSerialized] bool wasVisible;
+        public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 
         /// <summary>Sends OnBecameInvisible to objects whose sprite (one unit, scaled) has left the main camera's view.</summary>
         internal static void CheckVisibility()
@@ -67,7 +68,7 @@ namespace UnityEngine
             Camera cam = Camera.main;
             foreach (SpriteRenderer r in Engine.components.OfType<SpriteRenderer>().Where(Engine.IsLive).ToArray())
             {
-                bool visible = cam != null && cam.view.Intersects(new Bounds(r.transform.position, r.transform.lossyScale));
+                bool visible = cam != null && cam.view.Intersects(r.bounds);
                 if (r.wasVisible && !visible) { Engine.SendAll(r.gameObject, "OnBecameInvisible", null); }
                 r.wasVisible = visible;
             }
